@@ -1,0 +1,7 @@
+public class CalraRia {
+	public void Init() {
+	}
+
+	public void Update() {
+	}
+}
