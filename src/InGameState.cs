@@ -552,7 +552,7 @@ public class InGameState : GameState<InGameState>
 
         // The player returns to the starting x at the height where it died. The tap counter and
         // difficulty are kept, but obstacles are cleared.
-        m_Player.GameObj.transform.position = m_StartingPosition + new Vector2(0, oldPosition.y);
+        m_Player.GameObj.transform.position = new Vector2(m_StartingPosition.x, oldPosition.y);
         m_Player.GameObj.transform.rotation = Quaternion.identity;
 
         m_GoRight = true;

@@ -101,13 +101,15 @@ public static class Program {
 		var background = GameObject.FindGameObjectWithTag("Background").GetComponent<SpriteRenderer>().color;
 		var music = TeraAudio.Instance.GetChannel(TeraAudio.ChannelType.MUSIC);
 		var sfx = TeraAudio.Instance.GetChannel(TeraAudio.ChannelType.SFX);
+		var obstacles = Scene.Objects.Where(o => o.GetComponent<ColliderEvents>() != null).ToList();
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture,
-			"score={0} tap=\"{1}\" up=[{2}] player={3} obstacles={4} background=({5:0.00},{6:0.00},{7:0.00}) music={8} sfx={9} muted={10}",
+			"score={0} tap=\"{1}\" up=[{2}] player={3} obstacles={4}{11} background=({5:0.00},{6:0.00},{7:0.00}) music={8} sfx={9} muted={10}",
 			ui.ScoreText.text, ui.TapText.text, string.Join(",", ui.transform.m_Children.Where(c => c.gameObject.activeInHierarchy).Select(c => c.gameObject.name)),
 			player == null ? "hidden" : string.Format(CultureInfo.InvariantCulture, "({0:0.00},{1:0.00}) {2}",
 				player.transform.position.x, player.transform.position.y, player.GetComponent<SpriteRenderer>().sprite?.name),
-			Scene.Objects.Count(o => o.GetComponent<ColliderEvents>() != null), background.r, background.g, background.b,
+			obstacles.Count, background.r, background.g, background.b,
 			music.isPlaying ? string.Format(CultureInfo.InvariantCulture, "{0}@{1:0.00}", music.clip?.name, music.volume) : "stopped",
-			sfx.isPlaying ? sfx.clip?.name : "-", SettingsManager.Instance.MusicMuted));
+			sfx.isPlaying ? sfx.clip?.name : "-", SettingsManager.Instance.MusicMuted,
+			obstacles.Count == 0 ? "" : " newest=" + obstacles.Last().name.Replace("(Clone)", "")));
 	}
 }
