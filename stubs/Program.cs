@@ -60,7 +60,10 @@ public static class Program {
 			Button(InGameUI.Instance.ContinuePanel, () => AdsManager.Instance.TryToShowAd(AdsManager.AdType.CONTINUE));
 			break;
 		case "life":
-			Button(InGameUI.Instance.ExtraLifeButton, () => AdsManager.Instance.TryToShowAd(AdsManager.AdType.GET_LIFE));
+			Button(InGameUI.Instance.ExtraLifeButton, () => {
+				if (AdsManager.Instance.IsAdsReady()) AdsManager.Instance.TryToShowAd(AdsManager.AdType.GET_LIFE);
+				else Console.WriteLine("No ad is ready");
+			});
 			break;
 		case "noads":
 			Purchaser.Instance.BuyNoAds();
