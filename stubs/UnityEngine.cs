@@ -444,15 +444,15 @@ namespace UnityEngine {
 			foreach (var b in s_Objects.SelectMany(o => o.m_Components.OfType<MonoBehaviour>()).ToList()) Call(b, "OnApplicationPause", pause);
 		}
 
-		static Rigidbody2D MovingBody(Collider2D c) {
-			var body = c.GetComponent<Rigidbody2D>();
+		static Rigidbody2D MovingBody(GameObject go) {
+			var body = go.GetComponent<Rigidbody2D>();
 			return body != null && body.simulated && !body.isKinematic ? body : null;
 		}
 
 		static void Physics(float dt) {
 			foreach (var go in Objects) {
-				var body = go.GetComponent<Rigidbody2D>();
-				if (body == null || !body.simulated || body.isKinematic) continue;
+				var body = MovingBody(go);
+				if (body == null) continue;
 				body.velocity += s_Gravity * (body.gravityScale * dt);
 				go.transform.position += (Vector3)(body.velocity * dt);
 				go.transform.Rotate(new Vector3(0, 0, body.angularVelocity * dt));
@@ -461,7 +461,7 @@ namespace UnityEngine {
 			var colliders = Objects.SelectMany(o => o.m_Components.OfType<Collider2D>())
 				.Where(c => c.GetComponent<Rigidbody2D>() == null || c.GetComponent<Rigidbody2D>().simulated).ToList();
 			var touching = new HashSet<(Collider2D, Collider2D)>();
-			foreach (var a in colliders.Where(c => MovingBody(c) != null)) {
+			foreach (var a in colliders.Where(c => MovingBody(c.gameObject) != null)) {
 				foreach (var b in colliders) {
 					Bounds x = a.bounds, y = b.bounds;
 					if (a.gameObject == b.gameObject || Math.Abs(x.center.x - y.center.x) > x.extents.x + y.extents.x ||
