@@ -139,6 +139,7 @@ public class AdsManager {
 
 	void ShowAd (string adId, AdType type, ShowOptions options) {
 		if(!Advertisement.IsReady()) {
+			m_AdFinished = false;
 			HandleAfterAd(type);
 			return;
 		}

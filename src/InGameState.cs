@@ -346,6 +346,13 @@ public class InGameState : GameState<InGameState>
     private void ObstacleTrig(GameObject obj)
     {
         m_Player.Lifes--;
+
+        // Two obstacles passed in one step can take both lives.
+        if (m_Player.Lifes <= 0)
+        {
+            LoseRound();
+        }
+
         obj.SetActive(false);
     }
 

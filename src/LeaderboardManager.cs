@@ -14,8 +14,11 @@ public class LeaderboardManager : Singleton<LeaderboardManager> {
 		SignIn ();
 	}
 
-	static void SignIn() {
-		Social.Active.localUser.Authenticate(ProcessAuthentication);
+	static void SignIn(System.Action onSignedIn = null) {
+		Social.Active.localUser.Authenticate(success => {
+			ProcessAuthentication(success);
+			if (success && onSignedIn != null) onSignedIn();
+		});
 	}
 
 	private static void LoadLeaderboardUsers(string[] userIDs)
@@ -81,7 +84,9 @@ public class LeaderboardManager : Singleton<LeaderboardManager> {
 	public static void ShowLeaderboardsUI() {
 		if (!Social.Active.localUser.authenticated)
 		{
-			SignIn();
+			// Sign-in answers later, so the board is shown once it has succeeded.
+			SignIn(Social.Active.ShowLeaderboardUI);
+			return;
 		}
 	
 		Social.Active.ShowLeaderboardUI();

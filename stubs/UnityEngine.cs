@@ -461,6 +461,7 @@ namespace UnityEngine {
 			var colliders = Objects.SelectMany(o => o.m_Components.OfType<Collider2D>())
 				.Where(c => c.GetComponent<Rigidbody2D>() == null || c.GetComponent<Rigidbody2D>().simulated).ToList();
 			var touching = new HashSet<(Collider2D, Collider2D)>();
+			var events = new List<(GameObject, string, object)>();
 			foreach (var a in colliders.Where(c => MovingBody(c.gameObject) != null)) {
 				foreach (var b in colliders) {
 					Bounds x = a.bounds, y = b.bounds;
@@ -469,15 +470,17 @@ namespace UnityEngine {
 					var pair = a.GetHashCode() < b.GetHashCode() ? (a, b) : (b, a);
 					if (!touching.Add(pair) || s_Touching.Contains(pair)) continue;
 					if (a.isTrigger || b.isTrigger) {
-						Send(a.gameObject, "OnTriggerEnter2D", b);
-						Send(b.gameObject, "OnTriggerEnter2D", a);
+						events.Add((a.gameObject, "OnTriggerEnter2D", b));
+						events.Add((b.gameObject, "OnTriggerEnter2D", a));
 					} else {
-						Send(a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a });
-						Send(b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b });
+						events.Add((a.gameObject, "OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a }));
+						events.Add((b.gameObject, "OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b }));
 					}
 				}
 			}
 			s_Touching = touching;
+			// As in the engine, the step's contacts are all found before any of their events is sent.
+			foreach (var (go, method, arg) in events) Send(go, method, arg);
 		}
 
 		static void Send(GameObject go, string method, object arg) {

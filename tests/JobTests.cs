@@ -110,6 +110,9 @@ public class JobTests {
 		var hit = s.First(screen => screen.Contains("obstacles=5 "));
 		Assert.Contains("tapCharEmpty", hit);
 		Assert.DoesNotContain("LOST ROUND", output);
+
+		var twoAtOnce = Screens(Play(string.Concat(Enumerable.Repeat("key Return Space;wait 0.38;key Return Space;wait 0.23;", 10))));
+		Assert.Contains("up=[ScoreText,ContinuePanel,ExtraLifeButton,NoAdsButton] player=hidden obstacles=6 ", twoAtOnce.Last());
 	}
 
 	[Fact]
