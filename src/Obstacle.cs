@@ -3,7 +3,7 @@ using UnityEngine.Events;
 
 public class Obstacle {
 	public GameObject GameObj { get; private set; }
-	public UnityEngine.GameObject ShapeObj;
+	public GameObject ShapeObj;
 	private Rigidbody2D m_Rig;
 
 	private ColliderEvents m_ColEvents;

@@ -24,7 +24,7 @@ public class Player {
 				m_Renderer.sprite = value > 1 ? m_FullSprite : m_EmptySprite;
 			}
 			if (m_Collider2D != null) {
-				m_Collider2D.isTrigger = value < 2 ? false : true;
+				m_Collider2D.isTrigger = value >= 2;
 			}
 		}
 	}
