@@ -17,7 +17,7 @@ public class InGameState : GameState<InGameState>
     private ParticleSystem m_DeathParticles;
     private SpriteRenderer m_BackgroundSprite;
 
-    float m_HalfHeight;
+    float m_TapAreaHeight;
 
     bool m_GameReadyToStart;
 
@@ -53,7 +53,7 @@ public class InGameState : GameState<InGameState>
     {
         // Taps above 60% of the screen height are ignored while waiting for the first tap, which
         // leaves the top area free for UI buttons.
-        m_HalfHeight = Screen.height * 0.6f;
+        m_TapAreaHeight = Screen.height * 0.6f;
 
         // World-space x of the right screen edge; the play area is treated as symmetric, so the
         // left edge is its negative.
@@ -64,7 +64,7 @@ public class InGameState : GameState<InGameState>
 
         float constantOptimalRatio = 0.5625f;
 
-        float aspectRatio = (float)Screen.width / (float)Screen.height;
+        float aspectRatio = (float)Screen.width / Screen.height;
         Debug.Log(Mathf.Exp(aspectRatio - constantOptimalRatio));
         // Scales force and size by how far the screen is from a 9:16 (0.5625) ratio. On a 0.75
         // screen the factor is (0.75-0.5625)*e^0.75 ≈ 0.397, giving a scale of about 1.397; at
@@ -137,18 +137,15 @@ public class InGameState : GameState<InGameState>
             return;
         }
         
-        bool statePressedDown = false;
-        bool touchPress = false;
-
-        statePressedDown = Input.GetMouseButtonDown(0);
+        bool mousePressedDown = Input.GetMouseButtonDown(0);
         // True only before the first tap of a round and only for presses in the upper region; such
         // presses are ignored.
-        touchPress = m_FirstTap && (Input.mousePosition.y > m_HalfHeight);
+        bool pressAboveTapArea = m_FirstTap && (Input.mousePosition.y > m_TapAreaHeight);
 
-        if (Input.GetKeyDown(KeyCode.Space) || statePressedDown)
+        if (Input.GetKeyDown(KeyCode.Space) || mousePressedDown)
         {
 
-            if (m_GameReadyToStart && !touchPress)
+            if (m_GameReadyToStart && !pressAboveTapArea)
             {
                 AddForce();
                 m_TapCounter++;
@@ -272,7 +269,7 @@ public class InGameState : GameState<InGameState>
     {
         int obstacles = m_CurrentDifficulty.MaxObstaclesPerRow;
         // Rows spawn 10 units above the player's current height.
-        float distBetweenSpawning = m_Player.GameObj.transform.position.y + 10;
+        float spawningHeight = m_Player.GameObj.transform.position.y + 10;
 
         // Splits the screen width into equal lanes, one obstacle per lane, so obstacles in a row
         // cannot overlap.
@@ -297,7 +294,7 @@ public class InGameState : GameState<InGameState>
             xPos += -m_ScreenBorder;
             float distanceHeight = Random.Range(0, m_CurrentDifficulty.HeightOffset);
 
-            obstacle.GameObj.transform.position = new Vector3(xPos, distBetweenSpawning + distanceHeight);
+            obstacle.GameObj.transform.position = new Vector3(xPos, spawningHeight + distanceHeight);
            
             obstacle.GameObj.transform.rotation = Quaternion.identity;
         }
