@@ -42,7 +42,7 @@ public class AchievementsManager : Singleton<AchievementsManager> {
 	}
 
 	public void ReportAchievement(int index) {
-		if(index <= 630) {
+		if(index <= (int)Achievement.A630) {
             GooglePlayGames.PlayGamesPlatform.Instance.ReportProgress(m_AndroidIDs[index / 60], 100.0, Callback);
         }
     }
